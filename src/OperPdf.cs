@@ -32,7 +32,26 @@ namespace PubOperate
             //tempFolder--临时文件存放文件夹
             //fileExt--文件格式
             //filePwd--文件密码 多个用|分割
-
+            switch (taskType)
+            {
+                case "Pdf_split": Pdf_split(taskType, filesPath, fileOutPath, iniPath, pageRange, fileExt, filePwd); break;
+                case "Pdf_merge": Pdf_merge(taskType, filesPath, fileOutPath, iniPath, pageRange, fileExt, filePwd); break;
+                case "Pdf_compress": Pdf_compress(taskType, filesPath, fileOutPath, iniPath, pageRange, fileExt, filePwd); break;
+                case "Pdf_decode": Pdf_decode(taskType, filesPath, fileOutPath, iniPath, pageRange, fileExt, filePwd); break;
+                case "Pdf_getimg": Pdf_getimg(taskType, filesPath, fileOutPath, iniPath, pageRange, fileExt, filePwd); break;
+                case "PdfToWord": Pdf2Other.PdfToWord(taskType, filesPath, fileOutPath, iniPath, pageRange, fileExt, filePwd); break;
+                case "PdfToExcel": Pdf2Other.PdfToExcel(taskType, filesPath, fileOutPath, iniPath, pageRange, fileExt, filePwd); break;
+                case "PdfToHtml": Pdf2Other.PdfToHtml(taskType, filesPath, fileOutPath, iniPath, pageRange, fileExt, filePwd); break;
+                case "PdfToTxt": Pdf2Other.PdfToTxt(taskType, filesPath, fileOutPath, iniPath, pageRange, fileExt, filePwd); break;
+                case "PdfToImg": Pdf2Other.PdfToImg(taskType, filesPath, fileOutPath, iniPath, pageRange, fileExt, filePwd); break;
+                case "WordToPdf": Other2Pdf.WordToPdf(taskType, filesPath, fileOutPath, iniPath, pageRange, fileExt, filePwd); break;
+                case "ExcelToPdf": Other2Pdf.ExcelToPdf(taskType, filesPath, fileOutPath, iniPath, pageRange, fileExt, filePwd); break;
+                case "PptToPdf": Other2Pdf.PptToPdf(taskType, filesPath, fileOutPath, iniPath, pageRange, fileExt, filePwd); break;
+                case "ImgToPdf": Other2Pdf.ImgToPdf(taskType, filesPath, fileOutPath, iniPath, pageRange, fileExt, filePwd); break;
+                case "GetFilePages": intResult = GetFilePageCount.GetFilePages(filesPath); break;
+                case "Get_Disk_code": Console.Write(GetFilePageCount.Get_Disk_code(filesPath)); break;
+                default: Console.Write("-1"); break;
+            }
         }
         /// <summary>
         /// PDF分拆

@@ -261,7 +261,7 @@ namespace PubOperate
                 var pdfdocument = new Aspose.Pdf.Document();
                 var imageStream = new MemoryStream();
                 var j = 0;
-                for (int k = 0; k < end; k++)
+                for (int k = start - 1; k < end; k++)
                 {
                     if (!string.IsNullOrEmpty(files[k]))
                     {

@@ -420,8 +420,8 @@ namespace PubOperate
                 int pageCount = pdfDoc.Pages.Count;
                 for (int pageind = startPageNumber; pageind <= endPageNumber; pageind++)
                 {
-                    // Files are named folder\name_page.ext, for example "doc_3.png" for page 3.
-                    string newFileName = string.Format("{0}\\{1}_{2}", outfold, filename, pageind);
+                    // Files are named name_page.ext inside the folder, for example "doc_3.png" for page 3.
+                    string newFileName = Path.Combine(outfold, string.Format("{0}_{1}", filename, pageind));
                     string imgName = "";
                     // WMF is produced by rendering a BMP first and converting it with
                     // System.Drawing. The temporary BMP is then deleted, and a failed delete

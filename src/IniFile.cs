@@ -24,7 +24,8 @@ namespace PubOperate
         {
             if (!File.Exists(path)) return "";
             string[] lines = File.ReadAllLines(path);
-            int at = Find(lines, section, key);
+            int end;
+            int at = Find(lines, section, key, out end);
             return at < 0 ? "" : lines[at].Substring(lines[at].IndexOf('=') + 1).Trim();
         }
 
@@ -36,50 +37,30 @@ namespace PubOperate
         {
             var lines = new List<string>(File.Exists(path) ? File.ReadAllLines(path) : new string[0]);
             string entry = key + "=" + value;
-            int at = Find(lines.ToArray(), section, key);
+            int end;
+            int at = Find(lines, section, key, out end);
             if (at >= 0)
             {
                 lines[at] = entry;
             }
+            else if (end >= 0)
+            {
+                lines.Insert(end, entry);
+            }
             else
             {
-                int end = SectionEnd(lines, section);
-                if (end < 0)
-                {
-                    lines.Add("[" + section + "]");
-                    lines.Add(entry);
-                }
-                else
-                {
-                    lines.Insert(end, entry);
-                }
+                lines.Add("[" + section + "]");
+                lines.Add(entry);
             }
             File.WriteAllLines(path, lines);
         }
 
-        // The index of the key's line inside the section, or -1.
-        private static int Find(string[] lines, string section, string key)
+        // The index of the key's line inside the section, or -1; end is the index just after the
+        // section's last non-blank line, or -1 when there is no such section.
+        private static int Find(IList<string> lines, string section, string key, out int end)
         {
-            bool inSection = false;
-            for (int i = 0; i < lines.Length; i++)
-            {
-                string line = lines[i].Trim();
-                if (line.StartsWith("["))
-                {
-                    inSection = SameName(line.Trim('[', ']'), section);
-                }
-                else if (inSection && line.IndexOf('=') > 0 && SameName(line.Substring(0, line.IndexOf('=')), key))
-                {
-                    return i;
-                }
-            }
-            return -1;
-        }
-
-        // The index just after the section's last non-blank line, or -1 when there is no section.
-        private static int SectionEnd(List<string> lines, string section)
-        {
-            int end = -1;
+            int at = -1;
+            end = -1;
             bool inSection = false;
             for (int i = 0; i < lines.Count; i++)
             {
@@ -87,14 +68,18 @@ namespace PubOperate
                 if (line.StartsWith("["))
                 {
                     inSection = SameName(line.Trim('[', ']'), section);
-                    if (inSection) end = i + 1;
                 }
-                else if (inSection && line.Length > 0)
+                else if (!inSection || line.Length == 0)
                 {
-                    end = i + 1;
+                    continue;
                 }
+                else if (at < 0 && line.IndexOf('=') > 0 && SameName(line.Substring(0, line.IndexOf('=')), key))
+                {
+                    at = i;
+                }
+                if (inSection) end = i + 1;
             }
-            return end;
+            return at;
         }
 
         private static bool SameName(string a, string b)

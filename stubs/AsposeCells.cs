@@ -130,9 +130,9 @@ namespace Aspose.Cells
 
         public string Name => sheet.SheetName;
 
+        /// <summary>Only set by callers.</summary>
         public bool IsVisible
         {
-            get { return !book.IsSheetHidden(book.GetSheetIndex(sheet)); }
             set { book.SetSheetHidden(book.GetSheetIndex(sheet), value ? SheetState.Visible : SheetState.Hidden); }
         }
 

@@ -18,13 +18,8 @@ namespace Aspose.Words
 
     public class LoadOptions
     {
-        /// <summary>Kept only: a password-protected file has no served reader, and its load throws.</summary>
-        public LoadOptions(string password)
-        {
-            Password = password;
-        }
-
-        public string Password { get; }
+        /// <summary>The password is not used: a password-protected file has no served reader, and its load throws.</summary>
+        public LoadOptions(string password) { }
     }
 
     /// <summary>A section: its pages of paragraph text.</summary>
@@ -141,7 +136,7 @@ namespace Aspose.Words.Saving
 
     public class PdfSaveOptions
     {
-        public SaveFormat SaveFormat { get; set; } = SaveFormat.Pdf;
+        public SaveFormat SaveFormat { get; set; }
         public PdfCompliance Compliance { get; set; }
         public bool CreateNoteHyperlinks { get; set; }
         public bool ExportDocumentStructure { get; set; }

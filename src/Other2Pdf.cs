@@ -271,6 +271,7 @@ namespace PubOperate
                         byte[] mybyte = new byte[fs.Length];
                         fs.Read(mybyte, 0, int.Parse(fs.Length.ToString()));
                         imageStream = new MemoryStream(mybyte);
+                        fs.Position = 0;
                         var bitmap = new System.Drawing.Bitmap(fs);
                         fs.Flush();
                         fs.Close();

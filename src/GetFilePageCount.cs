@@ -24,7 +24,7 @@ namespace PubOperate
         /// <returns></returns>
         public static string Get_Disk_code(string xx)
         {
-            string sHardDiskSerialNumber = string.Empty;
+            string sHardDiskSerialNumber = null;
             String strHardDisk;
             try
             {
@@ -34,7 +34,7 @@ namespace PubOperate
                 foreach (ManagementObject m_objMngObj in m_objMngObjC)
                 {
                     // Caption is compared case-insensitively, so "c:" matches "C:"; a drive letter
-                    // that matches nothing leaves the serial empty.
+                    // that matches nothing leaves the serial null.
                     if ((((string)m_objMngObj["Caption"]).ToUpper()) == xx.ToUpper())
                     {
                         sHardDiskSerialNumber = ((string)m_objMngObj["VolumeSerialNumber"]);
@@ -48,8 +48,8 @@ namespace PubOperate
                 // so the method still returns a number.
                 sHardDiskSerialNumber = "12D85F3";
             }
-            // The serial is parsed as base 16 and returned in decimal, e.g. "1A" becomes "26"; an
-            // empty serial from an unmatched drive makes this line throw outside the try.
+            // The serial is parsed as base 16 and returned in decimal, e.g. "1A" becomes "26"; a null
+            // serial, from an unmatched drive or one without a serial, becomes "0".
             strHardDisk = Convert.ToInt32(sHardDiskSerialNumber, 16).ToString();
             return strHardDisk;
         }

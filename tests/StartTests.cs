@@ -36,8 +36,7 @@ namespace PubOperate.Tests
             string low = id.Substring(Math.Max(0, id.Length - 8));
 
             Assert.Equal(Convert.ToInt32(low, 16).ToString(), Inputs.Run("Get_Disk_code", "/"));
-            // An unmatched caption leaves the serial empty, and its conversion throws.
-            Assert.ThrowsAny<Exception>(() => Inputs.Run("Get_Disk_code", "/no/such/mount"));
+            Assert.Equal("0", Inputs.Run("Get_Disk_code", "/no/such/mount"));
         }
     }
 }

@@ -42,7 +42,7 @@ namespace PubOperate
                 };
 
                 string fileName = Path.GetFileNameWithoutExtension(filesPath);
-                FileStream fs1 = new FileStream(string.Format("{0}{1}.{2}", outPath, fileName, fileExt), FileMode.OpenOrCreate, FileAccess.ReadWrite);
+                FileStream fs1 = new FileStream(string.Format("{0}{1}.{2}", outPath, fileName, fileExt), FileMode.Create, FileAccess.ReadWrite);
                 Aspose.Words.Document wordDoc = new Aspose.Words.Document();
                 // Removes the nodes a new document starts with, so the output holds only the
                 // appended pages.
@@ -176,7 +176,7 @@ namespace PubOperate
                 Aspose.Cells.Workbook excelBook = new Aspose.Cells.Workbook();
                 // The default sheet is removed so the workbook holds only page sheets.
                 excelBook.Worksheets.Clear();
-                FileStream fs1 = new FileStream(newFileName, FileMode.OpenOrCreate, FileAccess.ReadWrite);
+                FileStream fs1 = new FileStream(newFileName, FileMode.Create, FileAccess.ReadWrite);
                 for (int curretIndex = startPageNumber; curretIndex <= endPageNumber; curretIndex++)
                 {
                     Aspose.Pdf.Document sonPdfDoc = new Aspose.Pdf.Document();

@@ -38,6 +38,7 @@ namespace PubOperate.Tests
         [Fact]
         public void PdfToWordWritesAPackageWithTheTextOfEachPage()
         {
+            File.WriteAllBytes(dir + "doc.doc", new byte[100000]);
             Assert.Equal("3", Inputs.Run("PdfToWord", Inputs.Pdf(dir, "doc.pdf", 3), dir, "", "2-3", "doc"));
 
             using (var word = WordprocessingDocument.Open(dir + "doc.doc", false))

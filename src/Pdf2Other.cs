@@ -90,7 +90,8 @@ namespace PubOperate
                     }
                     catch
                     {
-                        wordDoc.Save(sonFile, Aspose.Words.SaveFormat.Docx);
+                        // A page that fails to convert becomes a blank page.
+                        new Aspose.Words.Document().Save(sonFile, Aspose.Words.SaveFormat.Docx);
                     }
                     Aspose.Words.Document sonWordDoc = new Aspose.Words.Document(sonFile);
                     // Each page becomes its own DOCX, which is loaded back and appended with its

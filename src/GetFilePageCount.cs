@@ -159,8 +159,8 @@ namespace PubOperate
                         case ".xlsx":
                             try
                             {
-                                Aspose.Cells.LoadOptions loadOptions = new Aspose.Cells.LoadOptions();                           
-                                Workbook excel = new Workbook(fs);
+                                Aspose.Cells.LoadOptions loadOptions = new Aspose.Cells.LoadOptions() { Password = filesetting };
+                                Workbook excel = new Workbook(fs, loadOptions);
                                 // For spreadsheets the count is worksheets, not printed pages.
                                 PageCount = excel.Worksheets.Count;
                                 excel.Dispose();

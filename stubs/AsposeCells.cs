@@ -13,7 +13,10 @@ namespace Aspose.Cells
 {
     public enum SaveFormat { Auto, Pdf }
 
-    public class LoadOptions { }
+    public class LoadOptions
+    {
+        public string Password { get; set; }
+    }
 
     public class PdfSaveOptions
     {
@@ -40,9 +43,12 @@ namespace Aspose.Cells
 
         public Workbook(Stream stream) : this(TextPdf.ReadAll(stream)) { }
 
-        private Workbook(byte[] data)
+        /// <summary>Opens a workbook that may be encrypted; a wrong password throws.</summary>
+        public Workbook(Stream stream, LoadOptions options) : this(TextPdf.ReadAll(stream), options.Password) { }
+
+        private Workbook(byte[] data, string password = null)
         {
-            Book = WorkbookFactory.Create(new MemoryStream(data));
+            Book = WorkbookFactory.Create(new MemoryStream(data), password, false);
             Worksheets = new WorksheetCollection(Book);
         }
 

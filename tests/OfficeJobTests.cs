@@ -19,9 +19,10 @@ namespace PubOperate.Tests
             File.WriteAllText(dir + "old.doc", "not a Word file");
             File.WriteAllText(dir + "old.ppt", "not a PowerPoint file");
             string files = string.Join("|", pdf + ",", locked + ",pw", locked + ",bad", Inputs.Docx(dir, 2) + ",", dir + "old.doc,",
-                Inputs.Workbook(dir, "b.xls", 2) + ",", Inputs.Workbook(dir, "b.xlsx", 4) + ",", Inputs.Pptx(dir, 5) + ",", dir + "old.ppt,");
+                Inputs.Workbook(dir, "b.xls", 2) + ",", Inputs.Workbook(dir, "b.xlsx", 4) + ",", Inputs.Pptx(dir, 5) + ",", dir + "old.ppt,",
+                Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "locked.xlsx") + ",pw");
 
-            Assert.Equal("3|3|0|2|0|2|4|5|0", Inputs.Run("GetFilePages", files));
+            Assert.Equal("3|3|0|2|0|2|4|5|0|2", Inputs.Run("GetFilePages", files));
         }
 
         [Fact]

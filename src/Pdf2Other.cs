@@ -309,8 +309,6 @@ namespace PubOperate
             try
             {
                 Aspose.Pdf.Document pdfDoc = new Aspose.Pdf.Document(filesPath, filePwd);
-                // The count is set before the range is parsed, so a malformed range still prints
-                // the page count here rather than -1.
                 pdfPageCount = pdfDoc.Pages.Count;
 
                 int startPageNumber = 0;
@@ -361,6 +359,8 @@ namespace PubOperate
             }
             catch
             {
+                // A malformed range or an output file that can't be written prints -1.
+                pdfPageCount = -1;
             }
             Console.Write(pdfPageCount.ToString());
         }

@@ -92,6 +92,7 @@ namespace PubOperate.Tests
             string pdf = Inputs.Pdf(dir, "doc.pdf", 3);
 
             Assert.Equal("3", Inputs.Run("PdfToTxt", pdf, dir, "", "2-3", "txt"));
+            Assert.Equal("-1", Inputs.Run("PdfToTxt", pdf, dir + "missing/", "", "", "txt"));
             Assert.Equal("3", Inputs.Run("PdfToHtml", pdf, dir, "", "1-2", "html"));
             Assert.Equal(new[] { "Page 2", "Page 3" }, File.ReadAllLines(dir + "doc.txt"));
             string html = File.ReadAllText(dir + "doc.html");

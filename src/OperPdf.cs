@@ -462,15 +462,22 @@ namespace PubOperate
 
             Document pdfDocument;
 
-            // The document is opened outside any try, so a wrong password or missing file throws
-            // to the caller instead of printing -1.
-            if (string.IsNullOrEmpty(filePwd))//空白口令
+            // A wrong password or a missing file prints -1.
+            try
             {
-                pdfDocument = new Document(filePath, "");
+                if (string.IsNullOrEmpty(filePwd))//空白口令
+                {
+                    pdfDocument = new Document(filePath, "");
+                }
+                else
+                {
+                    pdfDocument = new Document(filePath, filePwd);
+                }
             }
-            else
+            catch
             {
-                pdfDocument = new Document(filePath, filePwd);
+                Console.Write("-1");
+                return;
             }
 
 

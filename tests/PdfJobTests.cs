@@ -74,9 +74,12 @@ namespace PubOperate.Tests
         }
 
         [Fact]
-        public void GetimgSavesTheJpegAndPngImagesOfEachPage()
+        public void GetimgSavesTheJpegAndPngImagesOfEachPageAndAWrongPasswordPrintsMinusOne()
         {
-            Assert.Equal("3", Inputs.Run("Pdf_getimg", Inputs.Pdf(dir, "doc.pdf", 3), dir + "img/doc", "", "", "png"));
+            string pdf = Inputs.Pdf(dir, "doc.pdf", 3);
+
+            Assert.Equal("-1", Inputs.Run("Pdf_getimg", Inputs.Encrypted(pdf, "pw"), dir + "img/enc", "", "", "png", "wrong"));
+            Assert.Equal("3", Inputs.Run("Pdf_getimg", pdf, dir + "img/doc", "", "", "png"));
 
             using (var jpeg = System.Drawing.Image.FromFile(dir + "img/doc1_1.png"))
             using (var png = System.Drawing.Image.FromFile(dir + "img/doc2_1.png"))

@@ -124,6 +124,7 @@ namespace PubOperate
                 
                 // Prints the total page count of the source, not the number of pages written.
                 Console.Write(pdfDocument.Pages.Count.ToString()); 
+                pdfDocument.Dispose();
                 
             }
             catch(Exception ex)
@@ -358,6 +359,7 @@ namespace PubOperate
                     outPdfDocument.Save(outFilePath);
                     outPdfDocument.FreeMemory();
                     outPdfDocument.Dispose();
+                    inPdfDocument.Dispose();
                     // Reports the source page count, even when a range limited the pages written.
                     outPageCount = allPageCount;
 
@@ -569,6 +571,8 @@ namespace PubOperate
                                 {
                                     img.Save(outFile + ".emf", System.Drawing.Imaging.ImageFormat.Emf);
                                 }
+                                img.Dispose();
+                                ms.Dispose();
                             }
                             catch { }
                         }
@@ -579,6 +583,7 @@ namespace PubOperate
                     InIHelper.WriteConfig(iniPath, "progress", "now", k.ToString());
                 }
 
+                pdfDocument.Dispose();
                 //完成处理
                 Console.Write(AllPageCount.ToString());
             }

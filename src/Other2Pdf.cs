@@ -206,6 +206,7 @@ namespace PubOperate
                 m.Save(pdfPath);
                 m.FreeMemory();
                 m.Dispose();
+                pptx.Dispose();
                 Console.Write(pageCount.ToString());
             }
             catch

@@ -120,6 +120,7 @@ namespace PubOperate
                 fs1.Dispose();
                 // This prints the page count of the whole PDF, not the number of pages converted.
                 pdfPageCount = pdfDoc.Pages.Count;
+                pdfDoc.Dispose();
             }
             catch (Exception e)
             {
@@ -238,6 +239,7 @@ namespace PubOperate
                 // Saving by file name lets the format follow the extension chosen above.
                 newBook.Save(newFileName);
                 pdfPageCount = pdfDoc.Pages.Count;
+                pdfDoc.Dispose();
             }
             catch (Exception e)
             {
@@ -289,6 +291,7 @@ namespace PubOperate
                 newPdfDoc.Dispose();
 
                 pdfPageCount = pdfDoc.Pages.Count;
+                pdfDoc.Dispose();
             }
             catch
             {

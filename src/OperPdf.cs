@@ -7,7 +7,6 @@ using System.Drawing;
 using System.IO;
 using System.Drawing.Imaging;
 
-using Aspose.Pdf;
 namespace PubOperate
 {
     /// <summary>

@@ -28,7 +28,6 @@ namespace PubOperate
             String strHardDisk;
             try
             {
-                int k = 0;
                 ManagementClass m_objMngClass = new ManagementClass("Win32_LogicalDisk");
                 ManagementObjectCollection m_objMngObjC = m_objMngClass.GetInstances();
                 foreach (ManagementObject m_objMngObj in m_objMngObjC)
@@ -39,10 +38,9 @@ namespace PubOperate
                     {
                         sHardDiskSerialNumber = ((string)m_objMngObj["VolumeSerialNumber"]);
                     }
-                    k++;
                 }
             }
-            catch (Exception ex)
+            catch
             {
                 // Any failure while querying Win32_LogicalDisk falls back to this fixed hex value,
                 // so the method still returns a number.
@@ -104,10 +102,9 @@ namespace PubOperate
                                     doc.FreeMemory();
                                     doc.Dispose();
                                 }
-                                catch (Exception e1)
+                                catch
                                 {
 
-                                    string Error = e1.Message;
                                     PageCount = 0;
                                 };
                             }
@@ -129,9 +126,8 @@ namespace PubOperate
                                 Aspose.Words.Document doc = new Aspose.Words.Document(fs, lo);
                                 PageCount = doc.PageCount;
                             }
-                            catch(Exception e2)
+                            catch
                             {
-                                string Error = e2.Message;
                                 PageCount = 0;
                             }
                             break;

@@ -82,7 +82,6 @@ namespace PubOperate
                  else
                  {
                      string[] x = pageRange.Split('-');
-                     int n = x.Length;
 
                      // Both ends are clamped to the page count but not below 1; a range such as
                      // "5-3" writes no pages, and a range without "-" throws and prints -1.
@@ -126,9 +125,8 @@ namespace PubOperate
                 pdfDocument.Dispose();
                 
             }
-            catch(Exception ex)
+            catch
             {
-                string Error=ex.Message;
                 Console.Write("-1");
             }
         }
@@ -200,7 +198,6 @@ namespace PubOperate
                                 else
                                 {
                                     string[] x = pageP[f].Split('-');
-                                    int n = x.Length;
                                     PageStart = int.Parse(x[0]);
                                     // Per-file ranges are not clamped; a page past the end throws
                                     // and that file's pages are dropped from that point on.
@@ -313,7 +310,6 @@ namespace PubOperate
                 else
                 {
                     string[] x = pageRange.Split('-'); 
-                    int n = x.Length;
                     
                     PageStart = int.Parse(x[0]) > allPageCount ? allPageCount : int.Parse(x[0]);
                     PageEnd = int.Parse(x[1]) > allPageCount ? allPageCount : int.Parse(x[1]);
@@ -364,9 +360,8 @@ namespace PubOperate
 
                  Console.Write(outPageCount.ToString());
             }
-            catch(Exception ex)
+            catch
             {
-                string Error = ex.Message;
                 Console.Write("-1");
             }
         }
@@ -503,7 +498,6 @@ namespace PubOperate
             else
             {
                 string[] x = pageRange.Split('-');
-                int n = x.Length;
 
                 // Ends are clamped to the page count only; a start below 1 throws in the loop and
                 // prints -1.

@@ -35,7 +35,6 @@ namespace PubOperate
                     // pageRange must have the form "a-b". Without a '-' the pagerng[1] lookup
                     // throws and -1 is printed.
                     string[] pagerng = pageRange.Split(new char[] { '-' });
-                    var k = pagerng.Length;
                     // Both ends are capped at pageCount, so "3-99" on a 10-page document gives 3
                     // to 10.
                     start = int.Parse(pagerng[0]) > pageCount ? pageCount : int.Parse(pagerng[0]);
@@ -87,9 +86,8 @@ namespace PubOperate
                 }
                 Console.Write(pageCount.ToString());
             }
-            catch (Exception ex)
+            catch
             {
-                var msg = ex.Message;
                 Console.Write("-1");
             }
         }
@@ -123,7 +121,6 @@ namespace PubOperate
                 else
                 {
                     string[] pagerng = pageRange.Split(new char[] { '-' });
-                    var k = pagerng.Length;
                     start = int.Parse(pagerng[0]) > pageCount ? pageCount : int.Parse(pagerng[0]);
                     to = int.Parse(pagerng[1]) > pageCount ? pageCount : int.Parse(pagerng[1]);
                 }
@@ -177,7 +174,6 @@ namespace PubOperate
                 else
                 {
                     string[] pagerng = pageRange.Split(new char[] { '-' });
-                    var k = pagerng.Length;
                     start = int.Parse(pagerng[0]) > pageCount ? pageCount : int.Parse(pagerng[0]);
                     to = int.Parse(pagerng[1]) > pageCount ? pageCount : int.Parse(pagerng[1]);
                 }
@@ -249,7 +245,6 @@ namespace PubOperate
             else
             {
                 string[] pagerng = pageRange.Split(new char[] { '-' });
-                var k = pagerng.Length;
                 start = int.Parse(pagerng[0]);
                 end = int.Parse(pagerng[1]);
             }
@@ -306,9 +301,8 @@ namespace PubOperate
                     pdfdocument.Dispose();
                 }
             }
-            catch (Exception ex)
+            catch
             {
-                var msg = ex.Message;
                 Console.Write("-1");
             }
         }

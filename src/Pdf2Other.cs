@@ -65,7 +65,6 @@ namespace PubOperate
                 else
                 {
                     string[] pageArr = pageRange.Split('-');
-                    int pageCount = pageArr.Length;
                     startPageNumber = (int.Parse(pageArr[0]) > pdfDoc.Pages.Count ? pdfDoc.Pages.Count : int.Parse(pageArr[0]));
                     endPageNumber = (int.Parse(pageArr[1]) > pdfDoc.Pages.Count ? pdfDoc.Pages.Count : int.Parse(pageArr[1]));
                 }
@@ -122,11 +121,10 @@ namespace PubOperate
                 pdfPageCount = pdfDoc.Pages.Count;
                 pdfDoc.Dispose();
             }
-            catch (Exception e)
+            catch
             {
                 // Any failure, including a wrong password or a bad range, makes the method print
                 // -1.
-                string msg = e.Message;
                 pdfPageCount = -1;
             }
             Console.Write(pdfPageCount.ToString());
@@ -167,7 +165,6 @@ namespace PubOperate
                 else
                 {
                     string[] pageArr = pageRange.Split('-');
-                    int pageCount = pageArr.Length;
                     startPageNumber = (int.Parse(pageArr[0]) > pdfDoc.Pages.Count ? pdfDoc.Pages.Count : int.Parse(pageArr[0]));
                     endPageNumber = (int.Parse(pageArr[1]) > pdfDoc.Pages.Count ? pdfDoc.Pages.Count : int.Parse(pageArr[1]));
                 }
@@ -241,9 +238,8 @@ namespace PubOperate
                 pdfPageCount = pdfDoc.Pages.Count;
                 pdfDoc.Dispose();
             }
-            catch (Exception e)
+            catch
             {
-                string msg = e.Message;
             }
             Console.Write(pdfPageCount.ToString());
         }
@@ -271,7 +267,6 @@ namespace PubOperate
                 else
                 {
                     string[] pageArr = pageRange.Split('-');
-                    int pageCount = pageArr.Length;
                     startPageNumber = (int.Parse(pageArr[0]) > pdfDoc.Pages.Count ? pdfDoc.Pages.Count : int.Parse(pageArr[0]));
                     endPageNumber = (int.Parse(pageArr[1]) > pdfDoc.Pages.Count ? pdfDoc.Pages.Count : int.Parse(pageArr[1]));
                 }
@@ -326,7 +321,6 @@ namespace PubOperate
                 else
                 {
                     string[] pageArr = pageRange.Split('-');
-                    int pageCount = pageArr.Length;
                     startPageNumber = (int.Parse(pageArr[0]) > pdfDoc.Pages.Count ? pdfDoc.Pages.Count : int.Parse(pageArr[0]));
                     endPageNumber = (int.Parse(pageArr[1]) > pdfDoc.Pages.Count ? pdfDoc.Pages.Count : int.Parse(pageArr[1]));
                     // The range end is moved one past the last page so the "<" loop includes it.
@@ -414,7 +408,6 @@ namespace PubOperate
                 else
                 {
                     string[] pageArr = pageRange.Split('-');
-                    int rangeCount = pageArr.Length;
                     startPageNumber = (int.Parse(pageArr[0]) > pdfDoc.Pages.Count ? pdfDoc.Pages.Count : int.Parse(pageArr[0]));
                     endPageNumber = (int.Parse(pageArr[1]) > pdfDoc.Pages.Count ? pdfDoc.Pages.Count : int.Parse(pageArr[1]));
                 }
@@ -497,9 +490,8 @@ namespace PubOperate
                 // The total page count of the PDF is printed, even when only a range was rendered.
                 Console.Write(pageCount.ToString());
             }
-            catch (Exception e)
+            catch
             {
-                string aa = e.Message;
                 Console.Write("-1");
             }
         }

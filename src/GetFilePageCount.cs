@@ -25,7 +25,6 @@ namespace PubOperate
         public static string Get_Disk_code(string xx)
         {
             string sHardDiskSerialNumber = null;
-            String strHardDisk;
             try
             {
                 ManagementClass m_objMngClass = new ManagementClass("Win32_LogicalDisk");
@@ -48,8 +47,7 @@ namespace PubOperate
             }
             // The serial is parsed as base 16 and returned in decimal, e.g. "1A" becomes "26"; a null
             // serial, from an unmatched drive or one without a serial, becomes "0".
-            strHardDisk = Convert.ToInt32(sHardDiskSerialNumber, 16).ToString();
-            return strHardDisk;
+            return Convert.ToInt32(sHardDiskSerialNumber, 16).ToString();
         }
         /// <summary>
         /// 获取文档页数

@@ -261,12 +261,10 @@ namespace PubOperate
             {
 
                 
-                string filePath = filesPath;
-                int outPageCount = 0;
                 int PageStart = 0;//页码起始
                 int PageEnd = 0;//页码截至
                 //获取文件名称
-                string NameOnly = Path.GetFileNameWithoutExtension(filePath);
+                string NameOnly = Path.GetFileNameWithoutExtension(filesPath);
                  string outFilePath = string.Format("{0}PDF压缩_{1}.{2}", outPath, NameOnly, fileExt);
                 
                 //取得文档对象
@@ -281,11 +279,11 @@ namespace PubOperate
                     // none was given. On failure the method returns without printing anything.
                     if (string.IsNullOrEmpty(filePwd))//空白口令
                     {
-                        inPdfDocument = new Document(filePath, "");
+                        inPdfDocument = new Document(filesPath, "");
                     }
                     else
                     {
-                        inPdfDocument = new Document(filePath, filePwd);
+                        inPdfDocument = new Document(filesPath, filePwd);
                     }
                 }
                 catch
@@ -356,9 +354,7 @@ namespace PubOperate
                     outPdfDocument.Dispose();
                     inPdfDocument.Dispose();
                     // Reports the source page count, even when a range limited the pages written.
-                    outPageCount = allPageCount;
-
-                 Console.Write(outPageCount.ToString());
+                 Console.Write(allPageCount.ToString());
             }
             catch
             {
@@ -375,11 +371,8 @@ namespace PubOperate
         public static void Pdf_decode(string taskType, string filesPath, string outPath, string iniPath, string pageRange, string fileExt, string filePwd)
         {
 
-            string filePath = filesPath;
-            string Pwd = filePwd;
-
             //获取文件名称
-            string NameOnly = Path.GetFileNameWithoutExtension(filePath);
+            string NameOnly = Path.GetFileNameWithoutExtension(filesPath);
             string outFilePath="";
             // Without an INI path the output keeps the source name; with one it gets the
             // "PDF解除密码_" prefix.
@@ -396,7 +389,7 @@ namespace PubOperate
             try
             {
                 //生成文档对象
-                Document pdfDocument = new Document(filePath, Pwd);
+                Document pdfDocument = new Document(filesPath, filePwd);
 
 
                 //进度记录
@@ -445,15 +438,10 @@ namespace PubOperate
         /// <param name="outPath"></param>
         public static void Pdf_getimg(string taskType, string filesPath, string outPath, string iniPath, string pageRange, string fileExt, string filePwd)
         {
-            string filePath=filesPath;
-            //获取文件名称
-            string NameOnly = Path.GetFileNameWithoutExtension(filePath);
-
-            string out_Path = outPath;//源路径+文件名
             // outPath doubles as a file-name prefix; only its directory part is created.
-            if (!Directory.Exists(Path.GetDirectoryName(out_Path)))
+            if (!Directory.Exists(Path.GetDirectoryName(outPath)))
             {
-                Directory.CreateDirectory(Path.GetDirectoryName(out_Path));
+                Directory.CreateDirectory(Path.GetDirectoryName(outPath));
             }
 
             Document pdfDocument;
@@ -463,11 +451,11 @@ namespace PubOperate
             {
                 if (string.IsNullOrEmpty(filePwd))//空白口令
                 {
-                    pdfDocument = new Document(filePath, "");
+                    pdfDocument = new Document(filesPath, "");
                 }
                 else
                 {
-                    pdfDocument = new Document(filePath, filePwd);
+                    pdfDocument = new Document(filesPath, filePwd);
                 }
             }
             catch
@@ -534,7 +522,7 @@ namespace PubOperate
                                 //实例化图片
                                 System.Drawing.Image img = System.Drawing.Image.FromStream(ms);
                                 //保存图片
-                                string outFile = string.Format("{0}{1}_{2}", out_Path, k, i);
+                                string outFile = string.Format("{0}{1}_{2}", outPath, k, i);
 
                                 if (fileExt == "wmf")
                                 {

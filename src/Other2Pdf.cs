@@ -265,7 +265,7 @@ namespace PubOperate
                         // The bytes are copied into a MemoryStream for the PDF image. The Bitmap
                         // only supplies the width and height.
                         byte[] mybyte = new byte[fs.Length];
-                        fs.Read(mybyte, 0, int.Parse(fs.Length.ToString()));
+                        fs.Read(mybyte, 0, (int)fs.Length);
                         imageStream = new MemoryStream(mybyte);
                         fs.Position = 0;
                         var bitmap = new System.Drawing.Bitmap(fs);

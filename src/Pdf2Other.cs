@@ -214,8 +214,7 @@ namespace PubOperate
                 // which is then written to the same path.
                 Aspose.Cells.Workbook newBook = new Aspose.Cells.Workbook();
                 newBook.Worksheets.Clear();
-                string xlsFile = newFileName;
-                FileStream filetream = new FileStream(xlsFile, FileMode.Open, FileAccess.Read);
+                FileStream filetream = new FileStream(newFileName, FileMode.Open, FileAccess.Read);
                 Aspose.Cells.Workbook workbook = new Aspose.Cells.Workbook(filetream);
                 for (int i = 0; i < workbook.Worksheets.Count; i++)
                 {
@@ -228,9 +227,9 @@ namespace PubOperate
                 filetream.Dispose();
                 workbook.Dispose();
                 // The file can only be deleted here because its read stream was closed above.
-                if (File.Exists(xlsFile))
+                if (File.Exists(newFileName))
                 {
-                    File.Delete(xlsFile);
+                    File.Delete(newFileName);
                 }
 
                 // Saving by file name lets the format follow the extension chosen above.

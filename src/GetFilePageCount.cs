@@ -22,20 +22,20 @@ namespace PubOperate
         /// 得到硬盘的序列号
         /// </summary>
         /// <returns></returns>
-        public static string Get_Disk_code(string xx)
+        public static string Get_Disk_code(string caption)
         {
             string sHardDiskSerialNumber = null;
             try
             {
-                ManagementClass m_objMngClass = new ManagementClass("Win32_LogicalDisk");
-                ManagementObjectCollection m_objMngObjC = m_objMngClass.GetInstances();
-                foreach (ManagementObject m_objMngObj in m_objMngObjC)
+                ManagementClass diskClass = new ManagementClass("Win32_LogicalDisk");
+                ManagementObjectCollection disks = diskClass.GetInstances();
+                foreach (ManagementObject disk in disks)
                 {
                     // Caption is compared case-insensitively, so "c:" matches "C:"; a drive letter
                     // that matches nothing leaves the serial null.
-                    if ((((string)m_objMngObj["Caption"]).ToUpper()) == xx.ToUpper())
+                    if ((((string)disk["Caption"]).ToUpper()) == caption.ToUpper())
                     {
-                        sHardDiskSerialNumber = ((string)m_objMngObj["VolumeSerialNumber"]);
+                        sHardDiskSerialNumber = ((string)disk["VolumeSerialNumber"]);
                     }
                 }
             }
@@ -52,23 +52,23 @@ namespace PubOperate
         /// <summary>
         /// 获取文档页数
         /// </summary>
-        /// <param name="filePath"></param>
+        /// <param name="filesPath"></param>
         /// <returns></returns>
-        public static int GetFilePages(string filePath)
+        public static int GetFilePages(string filesPath)
         {
             List<string> LstResult = new List<string>();
             // Input is "file,password|file,password"; one result is printed per entry that has a
             // comma, in input order.
-            foreach (string t in filePath.Split('|'))
+            foreach (string entry in filesPath.Split('|'))
             {
 
-                string[] x = t.Split(',');
+                string[] parts = entry.Split(',');
                 // Entries without a comma produce no output slot at all, so later results shift
                 // left.
-                if (x.Length < 2) continue;
-                string filename = x[0];
-                string filesetting = string.Empty;
-                try { filesetting = x[1]; }
+                if (parts.Length < 2) continue;
+                string filename = parts[0];
+                string password = string.Empty;
+                try { password = parts[1]; }
                 catch { }
                 
                 // Extensions that match no case below report 1.
@@ -85,17 +85,17 @@ namespace PubOperate
                     {
                         case ".pdf":
                         case ".caj":
-                            PdfFileInfo pWord = new PdfFileInfo();
+                            PdfFileInfo pdfInfo = new PdfFileInfo();
                             // The same stream is bound here and read again below when the file is
                             // encrypted.
-                            pWord.BindPdf(fs);
-                            if (pWord.IsEncrypted)
+                            pdfInfo.BindPdf(fs);
+                            if (pdfInfo.IsEncrypted)
                             {
                                 try
                                 {
                                     // The password from the entry is needed to open an encrypted
                                     // PDF; a wrong one is reported as 0 pages.
-                                    Aspose.Pdf.Document doc = new Aspose.Pdf.Document(fs, filesetting);
+                                    Aspose.Pdf.Document doc = new Aspose.Pdf.Document(fs, password);
                                     PageCount = doc.Pages.Count;
                                     doc.FreeMemory();
                                     doc.Dispose();
@@ -110,7 +110,7 @@ namespace PubOperate
                             {
                                 // Unencrypted files are reopened by path rather than from the
                                 // stream already bound above.
-                                Aspose.Pdf.Document doc = new Aspose.Pdf.Document(filename, filesetting);
+                                Aspose.Pdf.Document doc = new Aspose.Pdf.Document(filename, password);
                                 PageCount = doc.Pages.Count;
                                 doc.FreeMemory();
                                 doc.Dispose();
@@ -120,7 +120,7 @@ namespace PubOperate
                         case ".docx":                           
                             try
                             {
-                                Aspose.Words.LoadOptions lo = new Aspose.Words.LoadOptions(filesetting);
+                                Aspose.Words.LoadOptions lo = new Aspose.Words.LoadOptions(password);
                                 Aspose.Words.Document doc = new Aspose.Words.Document(fs, lo);
                                 PageCount = doc.PageCount;
                             }
@@ -136,9 +136,9 @@ namespace PubOperate
                                 Aspose.Slides.LoadOptions loadOptions = new Aspose.Slides.LoadOptions();
                                 // The password is set only when one was given, so an unprotected
                                 // deck loads with default options.
-                                if (string.Empty != filesetting)
+                                if (string.Empty != password)
                                 {
-                                    loadOptions.Password = filesetting;
+                                    loadOptions.Password = password;
                                 }
                                 Presentation pre = new Presentation(fs, loadOptions);
                                 PageCount = pre.Slides.Count;
@@ -153,7 +153,7 @@ namespace PubOperate
                         case ".xlsx":
                             try
                             {
-                                Aspose.Cells.LoadOptions loadOptions = new Aspose.Cells.LoadOptions() { Password = filesetting };
+                                Aspose.Cells.LoadOptions loadOptions = new Aspose.Cells.LoadOptions() { Password = password };
                                 Workbook excel = new Workbook(fs, loadOptions);
                                 // For spreadsheets the count is worksheets, not printed pages.
                                 PageCount = excel.Worksheets.Count;

@@ -81,13 +81,13 @@ namespace PubOperate
                  }
                  else
                  {
-                     string[] x = pageRange.Split('-');
+                     string[] pageArr = pageRange.Split('-');
 
                      // Both ends are clamped to the page count but not below 1; a range such as
                      // "5-3" writes no pages, and a range without "-" throws and prints -1.
-                     PageStart = int.Parse(x[0]) > pdfDocument.Pages.Count ? pdfDocument.Pages.Count : int.Parse(x[0]);
+                     PageStart = int.Parse(pageArr[0]) > pdfDocument.Pages.Count ? pdfDocument.Pages.Count : int.Parse(pageArr[0]);
 
-                     PageEnd = int.Parse(x[1]) > pdfDocument.Pages.Count ? pdfDocument.Pages.Count : int.Parse(x[1]);
+                     PageEnd = int.Parse(pageArr[1]) > pdfDocument.Pages.Count ? pdfDocument.Pages.Count : int.Parse(pageArr[1]);
                  }
 
                     //进度记录
@@ -140,29 +140,29 @@ namespace PubOperate
         /// <param name="outPath"></param>
         public static void Pdf_merge(string taskType, string filesPath, string outPath, string iniPath, string pageRange, string fileExt, string filePwd)
         {
-            string[] filesP = filesPath.Split('|');//分割文件路径
+            string[] files = filesPath.Split('|');//分割文件路径
             // Page ranges and passwords are matched to files by position, "|" separated; an empty
             // list means whole files with no password.
-            string[] pageP = pageRange.Split('|');
+            string[] pageRanges = pageRange.Split('|');
             string[] filesPwd = filePwd.Split('|');
             // Merging needs at least two files; otherwise, or when counts disagree, only -1 is
             // printed.
-            if (filesP.Length > 1)
+            if (files.Length > 1)
             {
-                if (filesP.Length == pageP.Length || string.IsNullOrEmpty(pageRange))//如果页码范围和文件数量相等或页码范围为空
+                if (files.Length == pageRanges.Length || string.IsNullOrEmpty(pageRange))//如果页码范围和文件数量相等或页码范围为空
                 {
-                    if (filesP.Length == filesPwd.Length || string.IsNullOrEmpty(filePwd))//如果文件密码和文件数量相等或文件密码为空
+                    if (files.Length == filesPwd.Length || string.IsNullOrEmpty(filePwd))//如果文件密码和文件数量相等或文件密码为空
                     {
 
                         //生成文档对象
                         Document pdfDocument = new Document();
 
                         //进度记录
-                        InIHelper.WriteConfig(iniPath, "progress", "max", filesP.Length.ToString());//进度条参数配置
+                        InIHelper.WriteConfig(iniPath, "progress", "max", files.Length.ToString());//进度条参数配置
                         InIHelper.WriteConfig(iniPath, "progress", "min", "0");
 
 
-                        for (int f = 0; f < filesP.Length; f++)
+                        for (int f = 0; f < files.Length; f++)
                         {
                             //循环每个pdf文件
                             try
@@ -174,10 +174,10 @@ namespace PubOperate
                                 {
                                     // Missing or unopenable files are skipped and do not advance
                                     // the "now" progress value.
-                                    if (!System.IO.File.Exists(filesP[f])) { continue; }
+                                    if (!System.IO.File.Exists(files[f])) { continue; }
                                    
 
-                                    fileDocument = new Document(filesP[f], filesPwd.Length>f? filesPwd[f]:"");
+                                    fileDocument = new Document(files[f], filesPwd.Length>f? filesPwd[f]:"");
                                 }
                                 catch
                                 {
@@ -190,18 +190,18 @@ namespace PubOperate
                                 int allPageCount = fileDocument.Pages.Count;
                                 int PageStart = 0;//页码起始
                                 int PageEnd = 0;   // 页码结束
-                                if (pageP.Length <= f || string.IsNullOrEmpty(pageP[f]))
+                                if (pageRanges.Length <= f || string.IsNullOrEmpty(pageRanges[f]))
                                 {
                                     PageStart = 1;
                                     PageEnd = allPageCount;
                                 }
                                 else
                                 {
-                                    string[] x = pageP[f].Split('-');
-                                    PageStart = int.Parse(x[0]);
+                                    string[] pageArr = pageRanges[f].Split('-');
+                                    PageStart = int.Parse(pageArr[0]);
                                     // Per-file ranges are not clamped; a page past the end throws
                                     // and that file's pages are dropped from that point on.
-                                    PageEnd = int.Parse(x[1]);
+                                    PageEnd = int.Parse(pageArr[1]);
                                 }
                                 for (int p = PageStart; p <= PageEnd; p++)
                                 {
@@ -221,10 +221,10 @@ namespace PubOperate
                         if (pdfDocument.Pages.Count > 0)
                         {
                             //对生成文件对象进行保存
-                            string out_pdfpath = Path.GetFileNameWithoutExtension(filesP[0]);
+                            string firstFileName = Path.GetFileNameWithoutExtension(files[0]);
                             // The output name is taken from the first listed file even if that one
                             // was skipped.
-                            string outFilePath = string.Format("{0}PDF合并_{1}.{2}", outPath, out_pdfpath, fileExt); 
+                            string outFilePath = string.Format("{0}PDF合并_{1}.{2}", outPath, firstFileName, fileExt); 
                             pdfDocument.Save(outFilePath);
                           
 
@@ -232,7 +232,7 @@ namespace PubOperate
                             pdfDocument.Dispose();                           
 
                            //更新进度条
-                            InIHelper.WriteConfig(iniPath, "progress", "now", filesP.Length.ToString());
+                            InIHelper.WriteConfig(iniPath, "progress", "now", files.Length.ToString());
 
                         }
                         else
@@ -307,10 +307,10 @@ namespace PubOperate
                 }
                 else
                 {
-                    string[] x = pageRange.Split('-'); 
+                    string[] pageArr = pageRange.Split('-'); 
                     
-                    PageStart = int.Parse(x[0]) > allPageCount ? allPageCount : int.Parse(x[0]);
-                    PageEnd = int.Parse(x[1]) > allPageCount ? allPageCount : int.Parse(x[1]);
+                    PageStart = int.Parse(pageArr[0]) > allPageCount ? allPageCount : int.Parse(pageArr[0]);
+                    PageEnd = int.Parse(pageArr[1]) > allPageCount ? allPageCount : int.Parse(pageArr[1]);
                 }
                     
                     
@@ -485,13 +485,13 @@ namespace PubOperate
             }
             else
             {
-                string[] x = pageRange.Split('-');
+                string[] pageArr = pageRange.Split('-');
 
                 // Ends are clamped to the page count only; a start below 1 throws in the loop and
                 // prints -1.
-                PageStart = int.Parse(x[0]) > AllPageCount ? AllPageCount : int.Parse(x[0]);
+                PageStart = int.Parse(pageArr[0]) > AllPageCount ? AllPageCount : int.Parse(pageArr[0]);
 
-                PageEnd = int.Parse(x[1]) > AllPageCount ? AllPageCount : int.Parse(x[1]);
+                PageEnd = int.Parse(pageArr[1]) > AllPageCount ? AllPageCount : int.Parse(pageArr[1]);
             }
 
 
@@ -508,9 +508,9 @@ namespace PubOperate
                     //如果有图片
                     if (pdfDocument.Pages[k].Resources.Images != null && pdfDocument.Pages[k].Resources.Images.Count > 0)
                     {
-                        XImageCollection mXImageCollection = pdfDocument.Pages[k].Resources.Images;
+                        XImageCollection images = pdfDocument.Pages[k].Resources.Images;
                         // Image collections are 1-based, like pages.
-                        for (int i = 1; i <= mXImageCollection.Count; i++)
+                        for (int i = 1; i <= images.Count; i++)
                         {
                             try
                             {
@@ -518,7 +518,7 @@ namespace PubOperate
                                 // format is re-encoded from a JPEG copy.
                                 System.IO.MemoryStream ms = new System.IO.MemoryStream();
                                 //将图片保存到流
-                                mXImageCollection[i].Save(ms, System.Drawing.Imaging.ImageFormat.Jpeg);
+                                images[i].Save(ms, System.Drawing.Imaging.ImageFormat.Jpeg);
                                 //实例化图片
                                 System.Drawing.Image img = System.Drawing.Image.FromStream(ms);
                                 //保存图片

@@ -73,36 +73,36 @@ namespace PubOperate
                 // "now" after each page.
                 InIHelper.WriteConfig(iniPath, "progress", "max", endPageNumber.ToString());
                 InIHelper.WriteConfig(iniPath, "progress", "min", startPageNumber.ToString());
-                for (int curretIndex = startPageNumber; curretIndex <= endPageNumber; curretIndex++)
+                for (int currentIndex = startPageNumber; currentIndex <= endPageNumber; currentIndex++)
                 {
-                    Aspose.Pdf.Document sonPdfDoc = new Aspose.Pdf.Document();
-                    sonPdfDoc.Pages.Delete();
-                    Aspose.Pdf.Page currentPage = pdfDoc.Pages[curretIndex];
-                    sonPdfDoc.Pages.Add(currentPage);
+                    Aspose.Pdf.Document pagePdfDoc = new Aspose.Pdf.Document();
+                    pagePdfDoc.Pages.Delete();
+                    Aspose.Pdf.Page currentPage = pdfDoc.Pages[currentIndex];
+                    pagePdfDoc.Pages.Add(currentPage);
                     // The stream starts with 8 MB of capacity (8 × 1024 × 1024 = 8388608 bytes)
                     // for one page converted to DOCX.
-                    MemoryStream sonFile = new MemoryStream(8388608);
+                    MemoryStream pageFile = new MemoryStream(8388608);
                     try
                     {
-                        sonPdfDoc.Save(sonFile, opt);
-                        sonPdfDoc.FreeMemory();
+                        pagePdfDoc.Save(pageFile, opt);
+                        pagePdfDoc.FreeMemory();
                     }
                     catch
                     {
                         // A page that fails to convert becomes a blank page.
-                        new Aspose.Words.Document().Save(sonFile, Aspose.Words.SaveFormat.Docx);
+                        new Aspose.Words.Document().Save(pageFile, Aspose.Words.SaveFormat.Docx);
                     }
-                    Aspose.Words.Document sonWordDoc = new Aspose.Words.Document(sonFile);
+                    Aspose.Words.Document pageWordDoc = new Aspose.Words.Document(pageFile);
                     // Each page becomes its own DOCX, which is loaded back and appended with its
                     // own formatting kept.
-                    wordDoc.AppendDocument(sonWordDoc, ImportFormatMode.KeepSourceFormatting);
-                    sonFile.Close();
-                    sonFile.Dispose();
+                    wordDoc.AppendDocument(pageWordDoc, ImportFormatMode.KeepSourceFormatting);
+                    pageFile.Close();
+                    pageFile.Dispose();
                     // Page memory is released after each page so long documents are not all held
                     // at once.
                     currentPage.FreeMemory();
                     currentPage.Dispose();
-                    InIHelper.WriteConfig(iniPath, "progress", "now", curretIndex.ToString());
+                    InIHelper.WriteConfig(iniPath, "progress", "now", currentIndex.ToString());
                 }
                 // Only "doc" gives the legacy binary format. Any other fileExt is saved as DOCX,
                 // although the file name still uses fileExt.
@@ -176,17 +176,17 @@ namespace PubOperate
                 // The default sheet is removed so the workbook holds only page sheets.
                 excelBook.Worksheets.Clear();
                 FileStream fs1 = new FileStream(newFileName, FileMode.Create, FileAccess.ReadWrite);
-                for (int curretIndex = startPageNumber; curretIndex <= endPageNumber; curretIndex++)
+                for (int currentIndex = startPageNumber; currentIndex <= endPageNumber; currentIndex++)
                 {
-                    Aspose.Pdf.Document sonPdfDoc = new Aspose.Pdf.Document();
+                    Aspose.Pdf.Document pagePdfDoc = new Aspose.Pdf.Document();
                     MemoryStream ms = new MemoryStream();
                     try
                     {
-                        Aspose.Pdf.Page currentPage = pdfDoc.Pages[curretIndex];
-                        sonPdfDoc.Pages.Add(currentPage);
-                        sonPdfDoc.Save(ms, opt);
+                        Aspose.Pdf.Page currentPage = pdfDoc.Pages[currentIndex];
+                        pagePdfDoc.Pages.Add(currentPage);
+                        pagePdfDoc.Save(ms, opt);
                         Workbook newExcelBook = new Aspose.Cells.Workbook(ms);
-                        Aspose.Cells.Worksheet newSheet = excelBook.Worksheets.Add(curretIndex.ToString());
+                        Aspose.Cells.Worksheet newSheet = excelBook.Worksheets.Add(currentIndex.ToString());
                         // Only the first worksheet produced for a page is kept.
                         newSheet.Copy(newExcelBook.Worksheets[0]);
                         newExcelBook.Dispose();
@@ -195,16 +195,16 @@ namespace PubOperate
                     }
                     catch
                     {
-                        if (excelBook.Worksheets.Count < curretIndex)
+                        if (excelBook.Worksheets.Count < currentIndex)
                         {
-                            excelBook.Worksheets.Add(curretIndex.ToString());
+                            excelBook.Worksheets.Add(currentIndex.ToString());
                         }
                     }
-                    sonPdfDoc.FreeMemory();
-                    sonPdfDoc.Dispose();
+                    pagePdfDoc.FreeMemory();
+                    pagePdfDoc.Dispose();
                     ms.Close();
                     ms.Dispose();
-                    InIHelper.WriteConfig(iniPath, "progress", "now", curretIndex.ToString());
+                    InIHelper.WriteConfig(iniPath, "progress", "now", currentIndex.ToString());
                 }
                 excelBook.Save(fs1, Aspose.Cells.SaveFormat.Auto);
                 fs1.Close();
@@ -214,8 +214,8 @@ namespace PubOperate
                 // which is then written to the same path.
                 Aspose.Cells.Workbook newBook = new Aspose.Cells.Workbook();
                 newBook.Worksheets.Clear();
-                FileStream filetream = new FileStream(newFileName, FileMode.Open, FileAccess.Read);
-                Aspose.Cells.Workbook workbook = new Aspose.Cells.Workbook(filetream);
+                FileStream fileStream = new FileStream(newFileName, FileMode.Open, FileAccess.Read);
+                Aspose.Cells.Workbook workbook = new Aspose.Cells.Workbook(fileStream);
                 for (int i = 0; i < workbook.Worksheets.Count; i++)
                 {
                     string sheetName = workbook.Worksheets[i].Name;
@@ -223,8 +223,8 @@ namespace PubOperate
                     newBook.Worksheets[sheetName].Copy(workbook.Worksheets[i]);
 
                 }
-                filetream.Close();
-                filetream.Dispose();
+                fileStream.Close();
+                fileStream.Dispose();
                 workbook.Dispose();
                 // The file can only be deleted here because its read stream was closed above.
                 if (File.Exists(newFileName))
@@ -273,13 +273,13 @@ namespace PubOperate
                 InIHelper.WriteConfig(iniPath, "progress", "max", endPageNumber.ToString());
                 InIHelper.WriteConfig(iniPath, "progress", "min", startPageNumber.ToString());
                 Aspose.Pdf.Document newPdfDoc = new Aspose.Pdf.Document();
-                for (int curretIndex = startPageNumber; curretIndex <= endPageNumber; curretIndex++)
+                for (int currentIndex = startPageNumber; currentIndex <= endPageNumber; currentIndex++)
                 {
-                    Aspose.Pdf.Page currentPage = pdfDoc.Pages[curretIndex];
+                    Aspose.Pdf.Page currentPage = pdfDoc.Pages[currentIndex];
                     newPdfDoc.Pages.Add(currentPage);
                     currentPage.FreeMemory();
                     currentPage.Dispose();
-                    InIHelper.WriteConfig(iniPath, "progress", "now", curretIndex.ToString());
+                    InIHelper.WriteConfig(iniPath, "progress", "now", currentIndex.ToString());
                 }
                 newPdfDoc.Save(newFileName, Aspose.Pdf.SaveFormat.Html);
                 newPdfDoc.Dispose();
@@ -332,13 +332,13 @@ namespace PubOperate
                 InIHelper.WriteConfig(iniPath, "progress", "min", startPageNumber.ToString());
 
                 TextWriter writer = new StreamWriter(newFileName);
-                for (int pageCount = startPageNumber; pageCount < endPageNumber; pageCount++)
+                for (int pageNumber = startPageNumber; pageNumber < endPageNumber; pageNumber++)
                 {
                     try
                     {
-                        TextAbsorber absorber1 = new TextAbsorber();
-                        pdfDoc.Pages[pageCount].Accept(absorber1);
-                        writer.WriteLine(absorber1.Text);
+                        TextAbsorber absorber = new TextAbsorber();
+                        pdfDoc.Pages[pageNumber].Accept(absorber);
+                        writer.WriteLine(absorber.Text);
                     }
                     catch
                     {
@@ -346,7 +346,7 @@ namespace PubOperate
                         // "now" progress is not written.
                         continue;
                     }
-                    InIHelper.WriteConfig(iniPath, "progress", "now", (pageCount + 1).ToString());
+                    InIHelper.WriteConfig(iniPath, "progress", "now", (pageNumber + 1).ToString());
                 }
 
                 writer.Close();

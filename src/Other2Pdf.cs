@@ -179,29 +179,29 @@ namespace PubOperate
                 }
                 InIHelper.WriteConfig(iniPath, "progress", "max", to.ToString());
                 InIHelper.WriteConfig(iniPath, "progress", "min", start.ToString());
-                var m = new Aspose.Pdf.Document();
+                var pdfDocument = new Aspose.Pdf.Document();
                 for (int i = start; i <= to; i++)
                 {
                     try
                     {
                         MemoryStream pptStream = new MemoryStream();
                         // i is a 1-based slide number, and only that slide is exported.
-                        int[] nums = new int[1] { i };
-                        pptx.Save(pptStream, nums, Aspose.Slides.Export.SaveFormat.Pdf);
-                        var tmp = new Aspose.Pdf.Document(pptStream);
-                        m.Pages.Add(tmp.Pages);
+                        int[] slideNumbers = new int[1] { i };
+                        pptx.Save(pptStream, slideNumbers, Aspose.Slides.Export.SaveFormat.Pdf);
+                        var slidePdf = new Aspose.Pdf.Document(pptStream);
+                        pdfDocument.Pages.Add(slidePdf.Pages);
                     }
                     catch
                     {
                         // A slide that fails to export becomes a blank page, so the following
                         // slides keep their positions.
-                        m.Pages.Add(new Aspose.Pdf.Document().Pages.Add());
+                        pdfDocument.Pages.Add(new Aspose.Pdf.Document().Pages.Add());
                     }
                     InIHelper.WriteConfig(iniPath, "progress", "now", i.ToString());
                 }
-                m.Save(pdfPath);
-                m.FreeMemory();
-                m.Dispose();
+                pdfDocument.Save(pdfPath);
+                pdfDocument.FreeMemory();
+                pdfDocument.Dispose();
                 pptx.Dispose();
                 Console.Write(pageCount.ToString());
             }
@@ -256,7 +256,7 @@ namespace PubOperate
             {
                 var pdfdocument = new Aspose.Pdf.Document();
                 var imageStream = new MemoryStream();
-                var j = 0;
+                var imageCount = 0;
                 for (int k = start - 1; k < end; k++)
                 {
                     if (!string.IsNullOrEmpty(files[k]))
@@ -264,9 +264,9 @@ namespace PubOperate
                         FileStream fs = new FileStream(files[k], FileMode.Open, FileAccess.Read);
                         // The bytes are copied into a MemoryStream for the PDF image. The Bitmap
                         // only supplies the width and height.
-                        byte[] mybyte = new byte[fs.Length];
-                        fs.Read(mybyte, 0, (int)fs.Length);
-                        imageStream = new MemoryStream(mybyte);
+                        byte[] imageBytes = new byte[fs.Length];
+                        fs.Read(imageBytes, 0, (int)fs.Length);
+                        imageStream = new MemoryStream(imageBytes);
                         fs.Position = 0;
                         var bitmap = new System.Drawing.Bitmap(fs);
                         fs.Flush();
@@ -286,13 +286,13 @@ namespace PubOperate
                         // The image stream must stay open until pdfdocument.Save, which reads it.
                         img.ImageStream = imageStream;
                         page.FreeMemory();
-                        j++;
+                        imageCount++;
                         // Progress uses k + 1, so skipped empty entries still advance it.
                         InIHelper.WriteConfig(iniPath, "progress", "now", (k + 1).ToString());
                     }
                 }
                 // If every entry was empty, no file is written.
-                if (j > 0)
+                if (imageCount > 0)
                 {
                     pdfdocument.Save(resultPath);
                     imageStream.Close();

@@ -19,15 +19,15 @@ namespace PubOperate
             if (File.Exists(file))
             {
                 var read = new IniFile(file);
-                string tmp = read.ReadContentValue(section, key);
-                if (string.IsNullOrEmpty(tmp)) return default(T);
+                string value = read.ReadContentValue(section, key);
+                if (string.IsNullOrEmpty(value)) return default(T);
                 if (typeof(T).IsEnum)
                 {
-                    return (T)Enum.Parse(typeof(T), tmp, true);
+                    return (T)Enum.Parse(typeof(T), value, true);
                 }
                 else
                 {
-                    return (T)Convert.ChangeType(tmp, typeof(T));
+                    return (T)Convert.ChangeType(value, typeof(T));
                 }
             }
             return default(T);

@@ -10,12 +10,12 @@ namespace PubOperate
         public static void Main(string[] args)
         {
             // Missing trailing arguments count as empty.
-            string[] a = new string[8];
-            for (int i = 0; i < a.Length; i++)
+            string[] arguments = new string[8];
+            for (int i = 0; i < arguments.Length; i++)
             {
-                a[i] = i < args.Length ? args[i] : "";
+                arguments[i] = i < args.Length ? args[i] : "";
             }
-            new OperPdf(a[0], a[1], a[2], a[3], a[4], a[5], a[6], a[7]);
+            new OperPdf(arguments[0], arguments[1], arguments[2], arguments[3], arguments[4], arguments[5], arguments[6], arguments[7]);
         }
     }
 }

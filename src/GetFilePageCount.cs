@@ -27,15 +27,15 @@ namespace PubOperate
             string sHardDiskSerialNumber = null;
             try
             {
-                ManagementClass diskClass = new ManagementClass("Win32_LogicalDisk");
-                ManagementObjectCollection disks = diskClass.GetInstances();
-                foreach (ManagementObject disk in disks)
+                ManagementClass m_objMngClass = new ManagementClass("Win32_LogicalDisk");
+                ManagementObjectCollection m_objMngObjC = m_objMngClass.GetInstances();
+                foreach (ManagementObject m_objMngObj in m_objMngObjC)
                 {
                     // Caption is compared case-insensitively, so "c:" matches "C:"; a drive letter
                     // that matches nothing leaves the serial null.
-                    if ((((string)disk["Caption"]).ToUpper()) == caption.ToUpper())
+                    if ((((string)m_objMngObj["Caption"]).ToUpper()) == caption.ToUpper())
                     {
-                        sHardDiskSerialNumber = ((string)disk["VolumeSerialNumber"]);
+                        sHardDiskSerialNumber = ((string)m_objMngObj["VolumeSerialNumber"]);
                     }
                 }
             }

@@ -140,29 +140,29 @@ namespace PubOperate
         /// <param name="outPath"></param>
         public static void Pdf_merge(string taskType, string filesPath, string outPath, string iniPath, string pageRange, string fileExt, string filePwd)
         {
-            string[] files = filesPath.Split('|');//分割文件路径
+            string[] filesP = filesPath.Split('|');//分割文件路径
             // Page ranges and passwords are matched to files by position, "|" separated; an empty
             // list means whole files with no password.
-            string[] pageRanges = pageRange.Split('|');
+            string[] pageP = pageRange.Split('|');
             string[] filesPwd = filePwd.Split('|');
             // Merging needs at least two files; otherwise, or when counts disagree, only -1 is
             // printed.
-            if (files.Length > 1)
+            if (filesP.Length > 1)
             {
-                if (files.Length == pageRanges.Length || string.IsNullOrEmpty(pageRange))//如果页码范围和文件数量相等或页码范围为空
+                if (filesP.Length == pageP.Length || string.IsNullOrEmpty(pageRange))//如果页码范围和文件数量相等或页码范围为空
                 {
-                    if (files.Length == filesPwd.Length || string.IsNullOrEmpty(filePwd))//如果文件密码和文件数量相等或文件密码为空
+                    if (filesP.Length == filesPwd.Length || string.IsNullOrEmpty(filePwd))//如果文件密码和文件数量相等或文件密码为空
                     {
 
                         //生成文档对象
                         Document pdfDocument = new Document();
 
                         //进度记录
-                        InIHelper.WriteConfig(iniPath, "progress", "max", files.Length.ToString());//进度条参数配置
+                        InIHelper.WriteConfig(iniPath, "progress", "max", filesP.Length.ToString());//进度条参数配置
                         InIHelper.WriteConfig(iniPath, "progress", "min", "0");
 
 
-                        for (int f = 0; f < files.Length; f++)
+                        for (int f = 0; f < filesP.Length; f++)
                         {
                             //循环每个pdf文件
                             try
@@ -174,10 +174,10 @@ namespace PubOperate
                                 {
                                     // Missing or unopenable files are skipped and do not advance
                                     // the "now" progress value.
-                                    if (!System.IO.File.Exists(files[f])) { continue; }
+                                    if (!System.IO.File.Exists(filesP[f])) { continue; }
                                    
 
-                                    fileDocument = new Document(files[f], filesPwd.Length>f? filesPwd[f]:"");
+                                    fileDocument = new Document(filesP[f], filesPwd.Length>f? filesPwd[f]:"");
                                 }
                                 catch
                                 {
@@ -190,14 +190,14 @@ namespace PubOperate
                                 int allPageCount = fileDocument.Pages.Count;
                                 int PageStart = 0;//页码起始
                                 int PageEnd = 0;   // 页码结束
-                                if (pageRanges.Length <= f || string.IsNullOrEmpty(pageRanges[f]))
+                                if (pageP.Length <= f || string.IsNullOrEmpty(pageP[f]))
                                 {
                                     PageStart = 1;
                                     PageEnd = allPageCount;
                                 }
                                 else
                                 {
-                                    string[] pageArr = pageRanges[f].Split('-');
+                                    string[] pageArr = pageP[f].Split('-');
                                     PageStart = int.Parse(pageArr[0]);
                                     // Per-file ranges are not clamped; a page past the end throws
                                     // and that file's pages are dropped from that point on.
@@ -221,7 +221,7 @@ namespace PubOperate
                         if (pdfDocument.Pages.Count > 0)
                         {
                             //对生成文件对象进行保存
-                            string firstFileName = Path.GetFileNameWithoutExtension(files[0]);
+                            string firstFileName = Path.GetFileNameWithoutExtension(filesP[0]);
                             // The output name is taken from the first listed file even if that one
                             // was skipped.
                             string outFilePath = string.Format("{0}PDF合并_{1}.{2}", outPath, firstFileName, fileExt); 
@@ -232,7 +232,7 @@ namespace PubOperate
                             pdfDocument.Dispose();                           
 
                            //更新进度条
-                            InIHelper.WriteConfig(iniPath, "progress", "now", files.Length.ToString());
+                            InIHelper.WriteConfig(iniPath, "progress", "now", filesP.Length.ToString());
 
                         }
                         else

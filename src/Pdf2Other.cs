@@ -75,29 +75,29 @@ namespace PubOperate
                 InIHelper.WriteConfig(iniPath, "progress", "min", startPageNumber.ToString());
                 for (int currentIndex = startPageNumber; currentIndex <= endPageNumber; currentIndex++)
                 {
-                    Aspose.Pdf.Document pagePdfDoc = new Aspose.Pdf.Document();
-                    pagePdfDoc.Pages.Delete();
+                    Aspose.Pdf.Document sonPdfDoc = new Aspose.Pdf.Document();
+                    sonPdfDoc.Pages.Delete();
                     Aspose.Pdf.Page currentPage = pdfDoc.Pages[currentIndex];
-                    pagePdfDoc.Pages.Add(currentPage);
+                    sonPdfDoc.Pages.Add(currentPage);
                     // The stream starts with 8 MB of capacity (8 × 1024 × 1024 = 8388608 bytes)
                     // for one page converted to DOCX.
-                    MemoryStream pageFile = new MemoryStream(8388608);
+                    MemoryStream sonFile = new MemoryStream(8388608);
                     try
                     {
-                        pagePdfDoc.Save(pageFile, opt);
-                        pagePdfDoc.FreeMemory();
+                        sonPdfDoc.Save(sonFile, opt);
+                        sonPdfDoc.FreeMemory();
                     }
                     catch
                     {
                         // A page that fails to convert becomes a blank page.
-                        new Aspose.Words.Document().Save(pageFile, Aspose.Words.SaveFormat.Docx);
+                        new Aspose.Words.Document().Save(sonFile, Aspose.Words.SaveFormat.Docx);
                     }
-                    Aspose.Words.Document pageWordDoc = new Aspose.Words.Document(pageFile);
+                    Aspose.Words.Document sonWordDoc = new Aspose.Words.Document(sonFile);
                     // Each page becomes its own DOCX, which is loaded back and appended with its
                     // own formatting kept.
-                    wordDoc.AppendDocument(pageWordDoc, ImportFormatMode.KeepSourceFormatting);
-                    pageFile.Close();
-                    pageFile.Dispose();
+                    wordDoc.AppendDocument(sonWordDoc, ImportFormatMode.KeepSourceFormatting);
+                    sonFile.Close();
+                    sonFile.Dispose();
                     // Page memory is released after each page so long documents are not all held
                     // at once.
                     currentPage.FreeMemory();
@@ -178,13 +178,13 @@ namespace PubOperate
                 FileStream fs1 = new FileStream(newFileName, FileMode.Create, FileAccess.ReadWrite);
                 for (int currentIndex = startPageNumber; currentIndex <= endPageNumber; currentIndex++)
                 {
-                    Aspose.Pdf.Document pagePdfDoc = new Aspose.Pdf.Document();
+                    Aspose.Pdf.Document sonPdfDoc = new Aspose.Pdf.Document();
                     MemoryStream ms = new MemoryStream();
                     try
                     {
                         Aspose.Pdf.Page currentPage = pdfDoc.Pages[currentIndex];
-                        pagePdfDoc.Pages.Add(currentPage);
-                        pagePdfDoc.Save(ms, opt);
+                        sonPdfDoc.Pages.Add(currentPage);
+                        sonPdfDoc.Save(ms, opt);
                         Workbook newExcelBook = new Aspose.Cells.Workbook(ms);
                         Aspose.Cells.Worksheet newSheet = excelBook.Worksheets.Add(currentIndex.ToString());
                         // Only the first worksheet produced for a page is kept.
@@ -200,8 +200,8 @@ namespace PubOperate
                             excelBook.Worksheets.Add(currentIndex.ToString());
                         }
                     }
-                    pagePdfDoc.FreeMemory();
-                    pagePdfDoc.Dispose();
+                    sonPdfDoc.FreeMemory();
+                    sonPdfDoc.Dispose();
                     ms.Close();
                     ms.Dispose();
                     InIHelper.WriteConfig(iniPath, "progress", "now", currentIndex.ToString());
@@ -336,9 +336,9 @@ namespace PubOperate
                 {
                     try
                     {
-                        TextAbsorber absorber = new TextAbsorber();
-                        pdfDoc.Pages[pageNumber].Accept(absorber);
-                        writer.WriteLine(absorber.Text);
+                        TextAbsorber absorber1 = new TextAbsorber();
+                        pdfDoc.Pages[pageNumber].Accept(absorber1);
+                        writer.WriteLine(absorber1.Text);
                     }
                     catch
                     {
